@@ -121,7 +121,7 @@ namespace AetherFilter
             private int _QuantityForSale = -1;
 
             /// <summary>
-            /// Starts as UNKNOWN (the enum default) and is filled on first read of ObjectClass.
+            /// Starts as Unknown (the enum default) and is filled on first read of ObjectClass.
             /// </summary>
             private AetherEnums.AObjectClass _Class;
             #endregion Property Backing
@@ -407,7 +407,7 @@ namespace AetherFilter
             {
                 get
                 {
-                    if (_Class == AetherEnums.AObjectClass.UNKNOWN)
+                    if (_Class == AetherEnums.AObjectClass.Unknown)
                     {
                         KeyLong objectCategory = LongVals.FirstOrDefault(x => x.Key == (int)AetherEnums.ALongValueKeys.Category);
                         KeyLong objectType = LongVals.FirstOrDefault(x => x.Key == (int)AetherEnums.ALongValueKeys.Type);
@@ -473,7 +473,7 @@ namespace AetherFilter
                         // both the category 0x2000 and type 0x100 bits are set.
                         if (((category & 0x00002000) != 0)
                             && ((type & 0x00000100) != 0)
-                            && (_Class == AetherEnums.AObjectClass.UNKNOWN))
+                            && (_Class == AetherEnums.AObjectClass.Unknown))
                         {
                             if ((type & 0x00000002) != 0) _Class = AetherEnums.AObjectClass.Journal;
                             else if ((type & 0x00000004) != 0) _Class = AetherEnums.AObjectClass.Sign;

@@ -1,0 +1,81 @@
+// Stands in for Decal, the host program that loads filters into the game client; Decal itself is not here.
+using System;
+using Newtonsoft.Json.Linq;
+
+namespace Decal.Adapter
+{
+    /// <summary>
+    /// One structure of a network message, given as JSON: an object's fields are read by name, a
+    /// vector's elements by index.
+    /// </summary>
+    public class MessageStruct
+    {
+        private readonly JToken _Token;
+
+        internal MessageStruct(JToken token)
+        {
+            _Token = token;
+        }
+
+        /// <summary>
+        /// The number of elements of a vector; 0 for anything else.
+        /// </summary>
+        public int Count
+        {
+            get { return _Token is JArray array ? array.Count : 0; }
+        }
+
+        /// <summary>
+        /// The named field converted to T, or default(T) when the structure has no such field.
+        /// </summary>
+        public T Value<T>(string name)
+        {
+            JToken field = (_Token as JObject)?[name];
+            if (field == null || field.Type == JTokenType.Null)
+                return default(T);
+            return field.ToObject<T>();
+        }
+
+        /// <summary>
+        /// The named sub-structure; an empty one when the field is missing.
+        /// </summary>
+        public MessageStruct Struct(string name)
+        {
+            return new MessageStruct((_Token as JObject)?[name] ?? new JObject());
+        }
+
+        /// <summary>
+        /// The index-th element of a vector.
+        /// </summary>
+        public MessageStruct Struct(int index)
+        {
+            return new MessageStruct(_Token[index]);
+        }
+    }
+
+    /// <summary>
+    /// A whole network message; its type is the JSON field "type".
+    /// </summary>
+    public class Message : MessageStruct
+    {
+        public Message(string json) : base(JObject.Parse(json))
+        {
+            Type = Value<int>("type");
+        }
+
+        public int Type { get; private set; }
+    }
+
+    /// <summary>
+    /// Carries one message from the host to a filter.
+    /// </summary>
+    public class NetworkMessageEventArgs : EventArgs
+    {
+        public NetworkMessageEventArgs(Message message)
+        {
+            Message = message;
+        }
+
+        public Message Message { get; private set; }
+    }
+}
