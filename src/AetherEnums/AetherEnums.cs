@@ -60,6 +60,7 @@ namespace AetherEnums
     ServerMessage = 63456,
     TurbineChat = 63454,
     CastAndRecall = 23,
+    YourDeath = 428,
     KillDeath = 429,
     Age = 451,
     IndirectText = 480,

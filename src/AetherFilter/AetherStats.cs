@@ -621,8 +621,7 @@ namespace AetherFilter
                             }
                             break;
                         case 710://EnchantmentsPurged
-                            // Clears every enchantment, including vitae. The cached _Vitae inside
-                            // Vitae is not reset.
+                            // Clears every enchantment, including vitae.
                             Enchantments.Clear();
                             break;
                         default:
@@ -834,9 +833,7 @@ namespace AetherFilter
                 if (familyMembers.Last().Value < 0)
                 {
                     #region Negative
-                    // This compares the truncated lowest value with the highest value, not with
-                    // itself. The test therefore depends on both ends of the family list.
-                    if ((int)familyMembers.Last().Value != familyMembers.First().Value)
+                    if ((int)familyMembers.Last().Value != familyMembers.Last().Value)
                     {
                         effectiveVal += attributeVal * (familyMembers.Last().Value - 1);
                     }
@@ -919,7 +916,7 @@ namespace AetherFilter
                 if (familyMembers.Last().Value < 0)
                 {
                     #region Negative
-                    if ((int)familyMembers.Last().Value != familyMembers.First().Value)
+                    if ((int)familyMembers.Last().Value != familyMembers.Last().Value)
                     {
                         effectiveVal += attributeVal * (familyMembers.Last().Value - 1);
                     }
@@ -954,7 +951,7 @@ namespace AetherFilter
                 if (familyMembers.Last().Value < 0)
                 {
                     #region Negative
-                    if ((int)familyMembers.Last().Value != familyMembers.First().Value)
+                    if ((int)familyMembers.Last().Value != familyMembers.Last().Value)
                     {
                         effectiveVal += attributeVal * (familyMembers.Last().Value - 1);
                     }
@@ -1186,13 +1183,8 @@ namespace AetherFilter
         public double Vitae
         {
            get{
-               if (_Vitae == null)
-               {
-                   // The found enchantment is cached on first read and never refreshed. If spell
-                   // 666 is added or removed later, Vitae keeps reporting what it saw first,
-                   // including 0 when it was absent.
-                   _Vitae = Enchantments.FirstOrDefault(x => x.SpellId == 666);
-               }
+               // Looked up on each read, so adding or removing spell 666 shows at once.
+               _Vitae = Enchantments.FirstOrDefault(x => x.SpellId == 666);
                if (_Vitae == null)
                {
                    return 0;
@@ -1686,7 +1678,7 @@ namespace AetherFilter
                 if (familyMembers.Last().Value < 0)
                 {
                     #region Negative
-                    if ((int)familyMembers.Last().Value != familyMembers.First().Value)
+                    if ((int)familyMembers.Last().Value != familyMembers.Last().Value)
                     {
                         skillVal += attributeVal * (familyMembers.Last().Value - 1);
                     }

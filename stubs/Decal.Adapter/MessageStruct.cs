@@ -1,5 +1,7 @@
 // Stands in for Decal, the host program that loads filters into the game client; Decal itself is not here.
 using System;
+using System.IO;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace Decal.Adapter
@@ -54,13 +56,35 @@ namespace Decal.Adapter
     }
 
     /// <summary>
-    /// A whole network message; its type is the JSON field "type".
+    /// A whole network message. Its type is the first JSON field "type"; a second "type" is the
+    /// message's own field of that name.
     /// </summary>
     public class Message : MessageStruct
     {
-        public Message(string json) : base(JObject.Parse(json))
+        public Message(string json) : this(json, new JObject())
         {
-            Type = Value<int>("type");
+        }
+
+        private Message(string json, JObject fields) : base(fields)
+        {
+            bool typeRead = false;
+            JsonTextReader reader = new JsonTextReader(new StringReader(json));
+            reader.Read();
+            while (reader.Read() && reader.TokenType == JsonToken.PropertyName)
+            {
+                string name = (string)reader.Value;
+                reader.Read();
+                JToken value = JToken.ReadFrom(reader);
+                if (name == "type" && !typeRead)
+                {
+                    Type = value.Value<int>();
+                    typeRead = true;
+                }
+                else
+                {
+                    fields[name] = value;
+                }
+            }
         }
 
         public int Type { get; private set; }
