@@ -21,6 +21,12 @@ namespace DecalHost
             filter.InventoryChanged += (sender, id) => Console.WriteLine("InventoryChanged " + id);
             filter.ActionCastSpell += (sender, spell, target) => Console.WriteLine("ActionCastSpell " + spell + " on " + target);
             filter.MessageProcessed += (sender, e) => Console.WriteLine("MessageProcessed type " + e.Message.Type);
+            filter.CharacterChanged += sender => Console.WriteLine("CharacterChanged");
+            filter.TextMessage += (sender, e) => Console.WriteLine("TextMessage " + e.AtextType + ": " + e.SenderName + " " + e.Text);
+            filter.CombatMessage += (sender, e) => Console.WriteLine("CombatMessage " + e.CombatType + ": " + e.Attacker + " -> " + e.Target + " " + e.Damage);
+            filter.TradeMessage += (sender, e) => Console.WriteLine("TradeMessage " + e.TradeEvent);
+            filter.ActionUseItem += (sender, target) => Console.WriteLine("ActionUseItem " + target);
+            filter.ActionMaterialize += sender => Console.WriteLine("ActionMaterialize");
             filter.Initialize();
 
             foreach (string line in File.ReadLines(args[0]).Where(x => x.Trim().Length != 0))
@@ -58,6 +64,36 @@ namespace DecalHost
                 Console.WriteLine("Position " + position.Key + ": cell " + position.Value.LandCell.ToString("X8") + " x " + position.Value.X
                     + " y " + position.Value.Y + " z " + position.Value.Z + ", velocity " + position.Value.dX + " " + position.Value.dY + " " + position.Value.dZ);
             }
+
+            AetherStats stats = filter.CharacterStats;
+            Console.WriteLine("Character " + stats.Name + ", vitae " + stats.Vitae + "%, spellbook " + string.Join(" ", stats.SpellBook));
+            foreach (CharKeyAttribute attribute in stats.AttributeVals)
+            {
+                AetherEnums.ACharAttributeKeys key = (AetherEnums.ACharAttributeKeys)attribute.Key;
+                Console.WriteLine("  " + key + " " + stats.Values(key) + " / " + stats.EffectiveValues(key));
+            }
+            foreach (CharKeyVital vital in stats.VitalVals)
+            {
+                AetherEnums.ACharVitalKeys key = (AetherEnums.ACharVitalKeys)vital.Key;
+                Console.WriteLine("  " + key + " " + stats.Values(key) + " / " + stats.EffectiveValues(key));
+            }
+            foreach (CharKeySkill skill in stats.SkillVals)
+            {
+                AetherEnums.ASkillKeyValues key = (AetherEnums.ASkillKeyValues)skill.Key;
+                Console.WriteLine("  " + key + " " + stats.Values(key) + " / " + stats.EffectiveValues(key));
+            }
+            TradeStatus trade = filter.TradeStatus;
+            Console.WriteLine("Trade: in trade " + trade.InTrade + ", traders " + trade.Trader1 + " and " + trade.Trader2
+                + ", windows " + string.Join(" ", trade.TradeWindow1.Select(x => x.Name)) + " / " + string.Join(" ", trade.TradeWindow2.Select(x => x.Name)));
+            Console.WriteLine("Vendor " + filter.Vendor.VendorId + ":");
+            foreach (Vendor.VendorItem item in filter.Vendor.VendorItems)
+            {
+                Console.WriteLine("  " + item.Name + ": " + item.ObjectClass + ", value " + item.Values(AetherEnums.ALongValueKeys.Value));
+            }
+            Console.WriteLine("Allegiance " + filter.Allegiance.AllegianceName + ", monarch " + filter.Allegiance.MonarchId + ", online "
+                + string.Join(" ", filter.Allegiance.Members.Where(x => x.Online).Select(x => x.CharacterId)));
+            Console.WriteLine("Friends: " + string.Join(", ", filter.Friends.FriendsList.Select(x => x.FriendName + (x.Online ? " (online)" : ""))));
+            Console.WriteLine("Characters: " + string.Join(", ", filter.CharacterList.Select(x => x.Id + " " + x.Name)));
             filter.Terminate();
         }
     }

@@ -141,6 +141,35 @@ namespace AetherFilter.Tests
             Assert.Empty(stats.Enchantments);
         }
 
+        [Fact]
+        public void CharacterSurvivesProtobufSaveAndLoad()
+        {
+            Server(Login);
+            var stream = new MemoryStream();
+            Serializer.Serialize(stream, Filter.CharacterStats);
+            stream.Position = 0;
+            AetherStats loaded = Serializer.Deserialize<AetherStats>(stream);
+            Assert.Equal(1000, loaded.Id);
+            Assert.Equal("Tester", loaded.Name);
+            Assert.Equal(120, loaded.EffectiveValues(ACharAttributeKeys.Strength));
+            Assert.Equal(60, loaded.Values(ACharVitalKeys.Health));
+            Assert.Equal(89, loaded.Values(ASkillKeyValues.HeavyWeapons));
+            Assert.Equal(5, loaded.Vitae);
+            Assert.Equal(new[] { 1 }, loaded.SpellBook);
+        }
+
+        [Fact]
+        public void AwayMessageIsTextAndOtherActionsAreNot()
+        {
+            var texts = new List<TextEventArgs>();
+            Filter.TextMessage += (sender, e) => texts.Add(e);
+            Client("{'type':63409,'action':16,'text':'Gone fishing'}");
+            Client("{'type':63409,'action':5,'text':'Option'}");
+            TextEventArgs message = Assert.Single(texts);
+            Assert.Equal(ATextTypes.AFKMessage, message.AtextType);
+            Assert.Equal("Gone fishing", message.Text);
+        }
+
         [Theory]
         [InlineData("{'type':480,'text':'You say','sender':2,'senderName':'Me'}", ATextTypes.IndirectText, "You say")]
         [InlineData("{'type':699,'type':18,'text':'Grr'}", ATextTypes.CreatureChat, "Grr")]
