@@ -33,7 +33,7 @@ namespace Decal.Adapter
         public T Value<T>(string name)
         {
             JToken field = (_Token as JObject)?[name];
-            if (field == null || field.Type == JTokenType.Null)
+            if (field == null)
                 return default(T);
             return field.ToObject<T>();
         }
