@@ -66,33 +66,41 @@ namespace DecalHost
             }
 
             AetherStats stats = filter.CharacterStats;
-            Console.WriteLine("Character " + stats.Name + ", vitae " + stats.Vitae + "%, spellbook " + string.Join(" ", stats.SpellBook));
-            foreach (CharKeyAttribute attribute in stats.AttributeVals)
+            if (stats != null)
             {
-                AetherEnums.ACharAttributeKeys key = (AetherEnums.ACharAttributeKeys)attribute.Key;
-                Console.WriteLine("  " + key + " " + stats.Values(key) + " / " + stats.EffectiveValues(key));
-            }
-            foreach (CharKeyVital vital in stats.VitalVals)
-            {
-                AetherEnums.ACharVitalKeys key = (AetherEnums.ACharVitalKeys)vital.Key;
-                Console.WriteLine("  " + key + " " + stats.Values(key) + " / " + stats.EffectiveValues(key));
-            }
-            foreach (CharKeySkill skill in stats.SkillVals)
-            {
-                AetherEnums.ASkillKeyValues key = (AetherEnums.ASkillKeyValues)skill.Key;
-                Console.WriteLine("  " + key + " " + stats.Values(key) + " / " + stats.EffectiveValues(key));
+                Console.WriteLine("Character " + stats.Name + ", vitae " + stats.Vitae + "%, spellbook " + string.Join(" ", stats.SpellBook));
+                foreach (CharKeyAttribute attribute in stats.AttributeVals)
+                {
+                    AetherEnums.ACharAttributeKeys key = (AetherEnums.ACharAttributeKeys)attribute.Key;
+                    Console.WriteLine("  " + key + " " + stats.Values(key) + " / " + stats.EffectiveValues(key));
+                }
+                foreach (CharKeyVital vital in stats.VitalVals)
+                {
+                    AetherEnums.ACharVitalKeys key = (AetherEnums.ACharVitalKeys)vital.Key;
+                    Console.WriteLine("  " + key + " " + stats.Values(key) + " / " + stats.EffectiveValues(key));
+                }
+                foreach (CharKeySkill skill in stats.SkillVals)
+                {
+                    AetherEnums.ASkillKeyValues key = (AetherEnums.ASkillKeyValues)skill.Key;
+                    Console.WriteLine("  " + key + " " + stats.Values(key) + " / " + stats.EffectiveValues(key));
+                }
             }
             TradeStatus trade = filter.TradeStatus;
             Console.WriteLine("Trade: in trade " + trade.InTrade + ", traders " + trade.Trader1 + " and " + trade.Trader2
                 + ", windows " + string.Join(" ", trade.TradeWindow1.Select(x => x.Name)) + " / " + string.Join(" ", trade.TradeWindow2.Select(x => x.Name)));
-            Console.WriteLine("Vendor " + filter.Vendor.VendorId + ":");
-            foreach (Vendor.VendorItem item in filter.Vendor.VendorItems)
+            if (filter.Vendor != null)
             {
-                Console.WriteLine("  " + item.Name + ": " + item.ObjectClass + ", value " + item.Values(AetherEnums.ALongValueKeys.Value));
+                Console.WriteLine("Vendor " + filter.Vendor.VendorId + ":");
+                foreach (Vendor.VendorItem item in filter.Vendor.VendorItems)
+                {
+                    Console.WriteLine("  " + item.Name + ": " + item.ObjectClass + ", value " + item.Values(AetherEnums.ALongValueKeys.Value));
+                }
             }
-            Console.WriteLine("Allegiance " + filter.Allegiance.AllegianceName + ", monarch " + filter.Allegiance.MonarchId + ", online "
-                + string.Join(" ", filter.Allegiance.Members.Where(x => x.Online).Select(x => x.CharacterId)));
-            Console.WriteLine("Friends: " + string.Join(", ", filter.Friends.FriendsList.Select(x => x.FriendName + (x.Online ? " (online)" : ""))));
+            if (filter.Allegiance != null)
+                Console.WriteLine("Allegiance " + filter.Allegiance.AllegianceName + ", monarch " + filter.Allegiance.MonarchId + ", online "
+                    + string.Join(" ", filter.Allegiance.Members.Where(x => x.Online).Select(x => x.CharacterId)));
+            if (filter.Friends != null)
+                Console.WriteLine("Friends: " + string.Join(", ", filter.Friends.FriendsList.Select(x => x.FriendName + (x.Online ? " (online)" : ""))));
             Console.WriteLine("Characters: " + string.Join(", ", filter.CharacterList.Select(x => x.Id + " " + x.Name)));
             filter.Terminate();
         }

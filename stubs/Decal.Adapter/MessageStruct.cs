@@ -28,13 +28,16 @@ namespace Decal.Adapter
         }
 
         /// <summary>
-        /// The named field converted to T, or default(T) when the structure has no such field.
+        /// The named field converted to T, or default(T) when the structure has no such field. An int
+        /// from 2147483648 to 4294967295 is a DWORD: it gives the int of the same 32 bits, as Decal does.
         /// </summary>
         public T Value<T>(string name)
         {
             JToken field = (_Token as JObject)?[name];
             if (field == null)
                 return default(T);
+            if (typeof(T) == typeof(int) && field.Type == JTokenType.Integer && (long)field > int.MaxValue && (long)field <= uint.MaxValue)
+                return (T)(object)unchecked((int)(uint)(long)field);
             return field.ToObject<T>();
         }
 
