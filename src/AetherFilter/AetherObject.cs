@@ -413,9 +413,10 @@ namespace AetherFilter {
                             IdentMsg.Message.Value<int>("self"),
                             IdentMsg.Message.Value<int>("self")));
                     }
-                    // Stamina (8) and mana (9) use their max for Base only when first added. Later
-                    // updates change only Current.
+                    // Stamina (8) and mana (9), like health, take their max for Base and their
+                    // value for Current.
                     if (VitalVals.FirstOrDefault(x => x.Key == 8) is KeyVital kv8) {
+                        kv8.Base = IdentMsg.Message.Value<int>("staminaMax");
                         kv8.Current = IdentMsg.Message.Value<int>("stamina");
                     }
                     else {
@@ -424,6 +425,7 @@ namespace AetherFilter {
                             IdentMsg.Message.Value<int>("stamina")));
                     }
                     if (VitalVals.FirstOrDefault(x => x.Key == 9) is KeyVital kv9) {
+                        kv9.Base = IdentMsg.Message.Value<int>("manaMax");
                         kv9.Current = IdentMsg.Message.Value<int>("mana");
                     }
                     else {

@@ -1161,9 +1161,8 @@ namespace AetherFilter
         {
             get
             {
-                // Builds a new set on each read, so changes to it do not affect Enchantments. It
-                // reads the backing field directly and does not create it.
-                return new HashSet<int>(_Enchantments.Select(x => x.SpellId));
+                // Builds a new set on each read, so changes to it do not affect Enchantments.
+                return new HashSet<int>(Enchantments.Select(x => x.SpellId));
             }
         }
 

@@ -370,8 +370,7 @@ namespace AetherFilter
         private int _Unknown3 = 0;
 
         /// <summary>
-        /// The hash sums SpellId, Layer and StartTime, while Equals compares SpellId alone, so
-        /// equal instances can hash differently; hashed collections rely on both agreeing.
+        /// The hash sums SpellId, Layer and StartTime, the same fields that Equals compares.
         /// </summary>
         public override int GetHashCode()
         {
@@ -383,8 +382,8 @@ namespace AetherFilter
         }
 
         /// <summary>
-        /// Two enchantments of the same spell compare equal even on different layers or start
-        /// times.
+        /// Two enchantments of the same spell on different layers or start times are different
+        /// entries.
         /// </summary>
         public override bool Equals(Object obj)
         {
@@ -392,7 +391,7 @@ namespace AetherFilter
             if ((System.Object)stat == null)
                 return false;
 
-            return this._SpellId == stat._SpellId;
+            return this._SpellId == stat._SpellId && this._Layer == stat._Layer && this._StartTime == stat._StartTime;
         }
 
         public static bool operator ==(Enchantment lhs, Enchantment rhs)

@@ -390,9 +390,9 @@ namespace AetherFilter {
     }
 
     /// <summary>
-    /// There is no parameterless constructor.
+    /// There is no parameterless constructor, so protobuf-net skips the constructor on load.
     /// </summary>
-    [ProtoContract(UseProtoMembersOnly = true)]
+    [ProtoContract(UseProtoMembersOnly = true, SkipConstructor = true)]
     public class ObjectMask {
 
         public ObjectMask(Int32 _mask, Boolean _skip) {

@@ -107,28 +107,28 @@ namespace AetherFilter
             }
             else
             {
-                // Bit 0x1 means velocity is present. Other bits each select one quaternion part,
-                // so absent parts stay 0.
+                // Bit 0x1 means velocity is present. Bits 0x8 to 0x40 each mark one quaternion
+                // part as absent, so absent parts stay 0.
                 if ((flags & 0x1u) != 0)
                 {
                     _dX = PositionStruct.Value<float>("dx");
                     _dY = PositionStruct.Value<float>("dy");
                     _dZ = PositionStruct.Value<float>("dz");
                 }
-                // For example, flags 0x48 reads wQuat and zQuat, and leaves xQuat and yQuat at 0.
-                if ((flags & 0x8u) != 0)
+                // For example, flags 0x48 reads xQuat and yQuat, and leaves wQuat and zQuat at 0.
+                if ((flags & 0x8u) == 0)
                 {
                     _wQuat = PositionStruct.Value<float>("wQuat");
                 }
-                if ((flags & 0x10u) != 0)
+                if ((flags & 0x10u) == 0)
                 {
                     _xQuat = PositionStruct.Value<float>("xQuat");
                 }
-                if ((flags & 0x20u) != 0)
+                if ((flags & 0x20u) == 0)
                 {
                     _yQuat = PositionStruct.Value<float>("yQuat");
                 }
-                if ((flags & 0x40u) != 0)
+                if ((flags & 0x40u) == 0)
                 {
                     _zQuat = PositionStruct.Value<float>("zQuat");
                 }

@@ -133,12 +133,14 @@ namespace AetherFilter.Tests
             AetherStats stats = Filter.CharacterStats;
             Server(Enchant(9, 1, 7, 2, 1, 5));
             Server(Enchant(9, 2, 7, 2, 1, 5));
+            Assert.NotEqual(stats.Enchantments.First(x => x.SpellId == 9 && x.Layer == 1), stats.Enchantments.First(x => x.SpellId == 9 && x.Layer == 2));
             Server("{'type':63408,'event':711,'spell':9,'layer':1}");
             Assert.Equal(new[] { 2 }, stats.Enchantments.Where(x => x.SpellId == 9).Select(x => x.Layer));
             Server("{'type':63408,'event':709,'count':2,'enchantments':[{'spell':9,'layer':2},{'spell':2,'layer':1}]}");
             Assert.Equal(new[] { 666, 1328 }, stats.EnchantmentIds.OrderBy(x => x));
             Server("{'type':63408,'event':710}");
             Assert.Empty(stats.Enchantments);
+            Assert.Empty(Serializer.DeepClone(stats).EnchantmentIds);
         }
 
         [Fact]

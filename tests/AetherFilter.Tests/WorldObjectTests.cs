@@ -92,10 +92,10 @@ namespace AetherFilter.Tests
                 + "'position':{'landcell':100,'x':1.5,'y':2,'z':3,'wQuat':1},'velocity':{'x':4,'y':5,'z':6}}}");
             PositionData created = Filter.Positions[7];
             Assert.Equal(new[] { 100f, 1.5f, 1f, 4f, 6f }, new[] { created.LandCell, created.X, created.wQuat, created.dX, created.dZ });
-            Server("{'type':63304,'object':7,'position':{'landcell':200,'x':9,'y':8,'z':7,'flags':72,'wQuat':0.5,'xQuat':0.25,'zQuat':0.5}}");
+            Server("{'type':63304,'object':7,'position':{'landcell':200,'x':9,'y':8,'z':7,'flags':65,'dx':2,'wQuat':0.5,'xQuat':0.25,'yQuat':0.5}}");
             Server("{'type':63304,'object':8,'position':{'landcell':300}}");
             PositionData moved = Filter.Positions[7];
-            Assert.Equal(new[] { 200f, 9f, 0.5f, 0f, 0.5f }, new[] { moved.LandCell, moved.X, moved.wQuat, moved.xQuat, moved.zQuat });
+            Assert.Equal(new[] { 200f, 9f, 2f, 0.5f, 0.25f, 0.5f, 0f }, new[] { moved.LandCell, moved.X, moved.dX, moved.wQuat, moved.xQuat, moved.yQuat, moved.zQuat });
             Assert.False(Filter.Positions.ContainsKey(8));
             Server("{'type':36,'object':7}");
             Assert.Empty(Filter.Positions);
