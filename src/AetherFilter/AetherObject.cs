@@ -1083,7 +1083,7 @@ namespace AetherFilter {
             if (DoubleVals.Any(x => x.Key == 167772163)) {
                 // Protection values remove additive bonuses. Example: 1.2 with 2597 (0.1) and 1494
                 // (0.25) active gives 1.2 - 0.35 = 0.85.
-                bValue = Convert.ToDouble(DoubleVals.Where(x => x.Key == 167772163).First().Val);
+                bValue = DoubleVals.Where(x => x.Key == 167772163).First().Val;
                 bMinusValue = 0;
                 if (ActiveSpellCount != 0) {
                     if (ActiveSpells.Contains(6088))
@@ -1140,7 +1140,7 @@ namespace AetherFilter {
 
             // bludgeon
             if (DoubleVals.Any(x => x.Key == 167772162)) {
-                bValue = Convert.ToDouble(DoubleVals.Where(x => x.Key == 167772162).First().Val);
+                bValue = DoubleVals.Where(x => x.Key == 167772162).First().Val;
                 bMinusValue = 0;
                 if (ActiveSpellCount != 0) {
                     if (ActiveSpells.Contains(6090))
@@ -1179,7 +1179,7 @@ namespace AetherFilter {
 
             // cold
             if (DoubleVals.Any(x => x.Key == 167772166)) {
-                bValue = Convert.ToDouble(DoubleVals.Where(x => x.Key == 167772166).First().Val);
+                bValue = DoubleVals.Where(x => x.Key == 167772166).First().Val;
                 bMinusValue = 0;
                 if (ActiveSpellCount != 0) {
                     if (ActiveSpells.Contains(6093))
@@ -1216,7 +1216,7 @@ namespace AetherFilter {
 
             // fire
             if (DoubleVals.Any(x => x.Key == 167772165)) {
-                bValue = Convert.ToDouble(DoubleVals.Where(x => x.Key == 167772165).First().Val);
+                bValue = DoubleVals.Where(x => x.Key == 167772165).First().Val;
                 bMinusValue = 0;
                 if (ActiveSpellCount != 0) {
                     if (ActiveSpells.Contains(6092))
@@ -1253,7 +1253,7 @@ namespace AetherFilter {
 
             // lightning
             if (DoubleVals.Any(x => x.Key == 167772164)) {
-                bValue = Convert.ToDouble(DoubleVals.Where(x => x.Key == 167772164).First().Val);
+                bValue = DoubleVals.Where(x => x.Key == 167772164).First().Val;
                 bMinusValue = 0;
                 if (ActiveSpellCount != 0) {
                     if (ActiveSpells.Contains(6099))
@@ -1290,7 +1290,7 @@ namespace AetherFilter {
 
             // pierce
             if (DoubleVals.Any(x => x.Key == 167772161)) {
-                bValue = Convert.ToDouble(DoubleVals.Where(x => x.Key == 167772161).First().Val);
+                bValue = DoubleVals.Where(x => x.Key == 167772161).First().Val;
                 bMinusValue = 0;
                 if (ActiveSpellCount != 0) {
                     if (ActiveSpells.Contains(6096))
@@ -1327,7 +1327,7 @@ namespace AetherFilter {
 
             // slash
             if (DoubleVals.Any(x => x.Key == 167772160)) {
-                bValue = Convert.ToDouble(DoubleVals.Where(x => x.Key == 167772160).First().Val);
+                bValue = DoubleVals.Where(x => x.Key == 167772160).First().Val;
                 bMinusValue = 0;
                 if (ActiveSpellCount != 0) {
                     if (ActiveSpells.Contains(6097))
@@ -1365,7 +1365,7 @@ namespace AetherFilter {
             // nether
             if (DoubleVals.Any(x => x.Key == 167772175)) {
                 // Nether is never adjusted. Its base value equals the current value.
-                bValue = Convert.ToDouble(DoubleVals.Where(x => x.Key == 167772175).First().Val);
+                bValue = DoubleVals.Where(x => x.Key == 167772175).First().Val;
                 keyb = BaseVals.FirstOrDefault(x => x.Key == 167772175);
                 if (keyb != null)
                     keyb.Val = bValue;
@@ -1378,7 +1378,7 @@ namespace AetherFilter {
                 // The armor level key 29 is looked up in DoubleVals, even though the identify path
                 // stores key 29 only in LongVals when it comes through the dword block. If no
                 // double exists under key 29, no base value is produced.
-                bValue = Convert.ToDouble(DoubleVals.Where(x => x.Key == 29).First().Val);
+                bValue = DoubleVals.Where(x => x.Key == 29).First().Val;
                 bMinusValue = 0;
                 if (ActiveSpellCount != 0) {
                     if (ActiveSpells.Contains(6091))
@@ -1422,7 +1422,7 @@ namespace AetherFilter {
 
             // attack bonus
             if (DoubleVals.Any(x => x.Key == 167772172)) {
-                bValue = Convert.ToDouble(DoubleVals.Where(x => x.Key == 167772172).First().Val);
+                bValue = DoubleVals.Where(x => x.Key == 167772172).First().Val;
                 bMinusValue = 0;
                 if (ActiveSpellCount != 0) {
                     if (ActiveSpells.Contains(6094))
@@ -1463,7 +1463,7 @@ namespace AetherFilter {
             }
             // armor level - underwater
             if (DoubleVals.Any(x => x.Key == 144)) {
-                bValue = Convert.ToDouble(DoubleVals.Where(x => x.Key == 144).First().Val);
+                bValue = DoubleVals.Where(x => x.Key == 144).First().Val;
                 // This value starts at 1 and is used as a divisor, so enchantments are reversed
                 // multiplicatively. Example: 240 with 3199 (0.1) and character enchant 1478 (0.4)
                 // active gives 240 / 1.5 = 160.
@@ -1598,7 +1598,7 @@ namespace AetherFilter {
             }
             // mana conversion                       
             if (DoubleVals.Any(x => x.Key == 152)) {
-                bValue = Convert.ToDouble(DoubleVals.Where(x => x.Key == 152).First().Val);
+                bValue = DoubleVals.Where(x => x.Key == 152).First().Val;
                 bMinusValue = 0;
                 if (ActiveSpellCount != 0) {
                     if (ActiveSpells.Contains(6098))
