@@ -990,10 +990,10 @@ namespace AetherFilter {
         /// <summary>
         /// Only the first matching entry has its time updated. An unknown id is ignored.
         /// </summary>
-        internal void UpdateDebuff(int spellid, double timereamining) {
+        internal void UpdateDebuff(int spellid, double timeRemaining) {
             int debuffIndex = DebuffSpells.FindIndex(x => x.DebuffId == spellid);
             if (debuffIndex != -1) {
-                DebuffSpells[debuffIndex].SecondsRemaining = timereamining;
+                DebuffSpells[debuffIndex].SecondsRemaining = timeRemaining;
             }
         }
 
@@ -1672,7 +1672,7 @@ namespace AetherFilter {
             return !(lhs == rhs);
         }
 
-        #region Protobuff Kvs
+        #region Protobuf Kvs
         /// <summary>
         /// The proto member numbers are the wire identity. Changing one breaks reading data that
         /// was saved earlier.

@@ -106,9 +106,9 @@ namespace AetherFilter
             public int CharacterId
             { get { return _CharacterId; } }
 
-            private long _PenindingXP;
+            private long _PendingXP;
             public long PendingXP
-            { get { return _PenindingXP; } }
+            { get { return _PendingXP; } }
 
             private long _TotalXP;
             public long TotalXP
@@ -152,7 +152,7 @@ namespace AetherFilter
             {
                 _TreeParent = MemberData.Value<int>("treeParent");
                 _CharacterId = MemberData.Value<int>("character");
-                _PenindingXP = MemberData.Value<long>("pendingXP");
+                _PendingXP = MemberData.Value<long>("pendingXP");
                 _TotalXP = MemberData.Value<long>("exp");
                 _Gender = MemberData.Value<int>("gender");
                 _Race = MemberData.Value<int>("race");
