@@ -86,7 +86,7 @@ namespace AetherFilter
         internal KeyVital(int key, int basse, int current)
         {
             _Key = key;
-            _Base = basse; ;
+            _Base = basse;
             _Current = current;
         }
     }

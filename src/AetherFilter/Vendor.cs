@@ -126,7 +126,7 @@ namespace AetherFilter
             private AetherEnums.AObjectClass _Class;
             #endregion Property Backing
 
-            #region Contructors
+            #region Constructors
             internal VendorItem()
             {
             }
